@@ -244,10 +244,11 @@ namespace 气体监测上位机
             {
                 try
                 {
-                    // The whole tree is rebuilt on every call, so the children are cleared first.
-                    // count_number then numbers every project, region and device row in display
-                    // order.
+                    // The whole tree is rebuilt on every call, so the children are cleared and the
+                    // height set back to its XAML value first. count_number then numbers every
+                    // project, region and device row in display order.
                     online_device_sv.Children.Clear();
+                    online_device_sv.Height = 678;
                     int count_number = 0;
                     for (int i = 0; i < project_online_list.Count; i++)
                     {
@@ -687,6 +688,7 @@ namespace 气体监测上位机
                     home_pie1.Visibility = Visibility.Visible;
                     home_pie3.Height = 180;
                     device_history_data_canvas.Height = 135;
+                    historuy_data_chart.Height = 90;
                     device_warn_canvas.Height = 135;
                     warn_data_listbox.Height = 135;
                     Canvas.SetTop(home_pie3, 578);
@@ -750,7 +752,7 @@ namespace 气体监测上位机
                     return;
                 }
                 // An index outside the page range is pulled back to the nearest end and the chart
-                // is left unchanged. Next, previous and jump all rely on this.
+                // is left unchanged. Next and previous rely on this.
                 if (histroy_data_query_data_index > histroy_data_query_data.Count - 1)
                 {
                     histroy_data_query_data_index = histroy_data_query_data.Count - 1;
@@ -767,7 +769,7 @@ namespace 气体监测上位机
                 Labels_data.Clear();
                 for (int i = 0; i < 1200; i++)
                 {
-                    if (i >= histroy_data_query_data[histroy_data_query_data_index].Count - 1)
+                    if (i >= histroy_data_query_data[histroy_data_query_data_index].Count)
                         break;
                     // The combobox index is shifted by one because slot 0 is the time. For
                     // example, selected index 0 (温度) reads slot 1. A null slot means the column
@@ -1170,9 +1172,8 @@ namespace 气体监测上位机
         private void goto_history_data_click(object sender, RoutedEventArgs e)
         {
             int page;
-            // Only numbers greater than the page count are refused here. Negative numbers, and a
-            // number equal to the count, fall through to history_chart_ref, which clamps them.
-            if (!int.TryParse(goto_page_textbox.Text, out page) || page > histroy_data_query_data.Count)
+            // Only pages 0 to count-1 exist, as the page label counts them.
+            if (!int.TryParse(goto_page_textbox.Text, out page) || page < 0 || page > histroy_data_query_data.Count - 1)
             {
                 System.Windows.MessageBox.Show("跳转页数超过最大页数，请重新填写！");
             }
@@ -1228,9 +1229,8 @@ namespace 气体监测上位机
                 {
                     for (int i = 0; i < histroy_data_query_data[j].Count; i++)
                     {
-                        // Columns 0 to 20 are written. Slot 20 is never filled by
-                        // query_history_data, so that column always reads 无数据.
-                        for (int k = 0; k < 21; k++)
+                        // Columns 0 to 19 are written, the slots that query_history_data fills.
+                        for (int k = 0; k < 20; k++)
                         {
                             if (histroy_data_query_data[j][i][k] != null)
                             {

@@ -23,9 +23,8 @@ namespace 气体监测上位机
                     Directory.CreateDirectory("Log");
                 }
                 DateTime dt1 = DateTime.Now;
-                // Month and day are not zero-padded, so 1 November and 11 January both produce
-                // "2025111.log" and share a file.
-                string path = "Log\\" + dt1.Year.ToString() + dt1.Month.ToString() + dt1.Day.ToString() + ".log";
+                // One file a day, named yyyyMMdd.
+                string path = "Log\\" + dt1.ToString("yyyyMMdd") + ".log";
                 string txt = "\r\n----------------------" + DateTime.Now.ToString() + " --------------------------\r\n" + ex.Message + "\r\n" + ex.InnerException?.ToString() + "\r\n" + ex.StackTrace + "\r\n----------------------footer--------------------------\r\n";
                 try
                 {

@@ -105,10 +105,8 @@ namespace 气体监测上位机
                     //遍历监测因子
                     for (int i = 0; i < MainWindow.factor_online_list.Count; i++)
                     {
-                        // Combines the factor's registers big-endian. Each pass shifts by 16*j
-                        // rather than 16, so only the two-register case is exact, e.g. 0x0001 then
-                        // 0x86A0 gives 0x186A0 = 100000. An int overflows past about two
-                        // registers.
+                        // Combines the factor's registers big-endian, 16 bits each, e.g. 0x0001
+                        // then 0x86A0 gives 0x186A0 = 100000. An int overflows past two registers.
                         int register_result = 0;                    //取整
                         //线程地址条指定
                         if (MainWindow.factor_online_list[i][1] == MainWindow.device_online_list[index][0])
@@ -129,7 +127,7 @@ namespace 气体监测上位机
                             for (int j = 0; j < register_length; j++)
                             {
                                 int x = holding_register[register_offset + j];
-                                register_result = register_result << (16 * j);
+                                register_result = register_result << 16;
                                 register_result += x;
                             }
 

@@ -120,7 +120,7 @@ namespace 气体监测上位机
                         verifyJS.a5 = active_.EncryptDES(verifyJS.a1 + verifyJS.a2 + verifyJS.a3 + verifyJS.a4, "<DESKEY>");
                         string verifyJS_string = JsonConvert.SerializeObject(verifyJS);
 
-                        File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + "\\home-json223.json",
+                        File.WriteAllText(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + "\\home-json.json",
                                        active_.EncryptDES(verifyJS_string, "<DESKEY>"));
                         MessageBox.Show("激活成功！请重启！");
                         System.Environment.Exit(0);

@@ -1,0 +1,81 @@
+-- The database that MainWindow.connetStr names, with the tables and columns that the program reads and
+-- writes. Load it with the mysql client: mysql -h 127.0.0.1 -P 3707 -u root -p < src/work.sql
+CREATE DATABASE IF NOT EXISTS `work` DEFAULT CHARACTER SET utf8mb4;
+USE `work`;
+
+CREATE TABLE IF NOT EXISTS `project` (
+  `id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `项目名称` VARCHAR(100) NOT NULL,
+  UNIQUE KEY `项目名称` (`项目名称`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `region` (
+  `id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `区域` VARCHAR(100) NOT NULL,
+  `项目名称` VARCHAR(100) NOT NULL,
+  UNIQUE KEY `区域` (`区域`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `device` (
+  `id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `设备名` VARCHAR(100) NOT NULL,
+  `IP` VARCHAR(64) NOT NULL,
+  `PORT` VARCHAR(16) NOT NULL,
+  `区域` VARCHAR(100) NOT NULL,
+  `从机地址` VARCHAR(16) NOT NULL,
+  `寄存器地址` VARCHAR(16) NOT NULL,
+  `寄存器数量` VARCHAR(16) NOT NULL,
+  `项目名称` VARCHAR(100) NOT NULL,
+  UNIQUE KEY `设备名` (`设备名`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `factor` (
+  `id` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `因子名称` VARCHAR(100) NOT NULL,
+  `设备名` VARCHAR(100) NOT NULL,
+  `因子单位` VARCHAR(32) NOT NULL,
+  `因子地址` VARCHAR(16) NOT NULL,
+  `长度` VARCHAR(16) NOT NULL,
+  `运算符1` VARCHAR(16) NOT NULL,
+  `运算值1` VARCHAR(32) NOT NULL,
+  `运算符2` VARCHAR(16) NOT NULL,
+  `运算值2` VARCHAR(32) NOT NULL,
+  `上限` VARCHAR(32) NOT NULL,
+  `下限` VARCHAR(32) NOT NULL,
+  `区域` VARCHAR(100) NOT NULL,
+  `项目名称` VARCHAR(100) NOT NULL,
+  UNIQUE KEY `设备因子` (`设备名`, `因子名称`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `warning` (
+  `number` INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  `text` VARCHAR(500) NOT NULL,
+  `time` DATETIME NOT NULL,
+  `result` VARCHAR(16) NOT NULL DEFAULT '未处理'
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS `history_data` (
+  `设备名称` VARCHAR(100) NOT NULL,
+  `时间` DATETIME NOT NULL,
+  `温度` DOUBLE NULL,
+  `湿度` DOUBLE NULL,
+  `噪音` DOUBLE NULL,
+  `PM2.5` DOUBLE NULL,
+  `PM10` DOUBLE NULL,
+  `TSP` DOUBLE NULL,
+  `大气压` DOUBLE NULL,
+  `风速` DOUBLE NULL,
+  `风向` DOUBLE NULL,
+  `氧气` DOUBLE NULL,
+  `甲烷` DOUBLE NULL,
+  `一氧化碳` DOUBLE NULL,
+  `硫化氢` DOUBLE NULL,
+  `二氧化碳` DOUBLE NULL,
+  `二氧化硫` DOUBLE NULL,
+  `氨气` DOUBLE NULL,
+  `一氧化氮` DOUBLE NULL,
+  `二氧化氮` DOUBLE NULL,
+  `光照` DOUBLE NULL,
+  `负压` DOUBLE NULL,
+  KEY `设备时间` (`设备名称`, `时间`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
