@@ -80,10 +80,9 @@ namespace 气体监测上位机
             {
                 return "软件未激活！请在系统设置中激活！";
             }
-            verify_js verifyJS;
             try
             {
-                verifyJS = JsonConvert.DeserializeObject<verify_js>(DecryptDES(File.ReadAllText(path), "<DESKEY>"));
+                verify_js verifyJS = JsonConvert.DeserializeObject<verify_js>(DecryptDES(File.ReadAllText(path), "<DESKEY>"));
                 if (verifyJS.a5 != EncryptDES(verifyJS.a1 + verifyJS.a2 + verifyJS.a3 + verifyJS.a4, "<DESKEY>")
                     || verifyJS.a1 != byteToHexStr(get_machine_code())
                     || DateTime.Now < Convert.ToDateTime(verifyJS.a2))

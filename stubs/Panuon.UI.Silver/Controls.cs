@@ -60,6 +60,7 @@ namespace Panuon.UI.Silver
         {
             TextBlock text = new TextBlock { Text = message, Margin = new Thickness(10), TextWrapping = TextWrapping.Wrap };
             ProgressBar bar = new ProgressBar { IsIndeterminate = true, Height = 6, Margin = new Thickness(10, 0, 10, 10), Foreground = configurations.LoadingForeground };
+            bool shown_owner = owner != null && owner.IsVisible;
             StackPanel panel = new StackPanel();
             panel.Children.Add(text);
             panel.Children.Add(bar);
@@ -70,8 +71,8 @@ namespace Panuon.UI.Silver
                 Width = 300,
                 SizeToContent = SizeToContent.Height,
                 ResizeMode = ResizeMode.NoResize,
-                WindowStartupLocation = owner != null && owner.IsVisible ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen,
-                Owner = owner != null && owner.IsVisible ? owner : null
+                WindowStartupLocation = shown_owner ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen,
+                Owner = shown_owner ? owner : null
             };
             window.Show();
             return new Core.PendingHandler(window, text);
