@@ -175,9 +175,9 @@ namespace 气体监测上位机
             try
             {
                 PendingBox_str = "正在启动组件。。。";
-                Thread realtime_thread = new Thread(realtime_data_ref);
+                Thread realtime_thread = new Thread(realtime_data_ref) { IsBackground = true };
                 realtime_thread.Start();
-                Thread home_thread = new Thread(home_thread_ref);
+                Thread home_thread = new Thread(home_thread_ref) { IsBackground = true };
                 home_thread.Start();
                 // The chart series must exist before any query can page through it, so they are
                 // set up here on the UI thread.
@@ -915,11 +915,11 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection conn = new MySqlConnection(connetStr);
+                using MySqlConnection conn = new MySqlConnection(connetStr);
                 conn.Open();
                 MySqlCommand cmd = (MySqlCommand)sql_cmd;
                 cmd.Connection = conn;
-                MySqlDataReader dataReader = cmd.ExecuteReader();
+                using MySqlDataReader dataReader = cmd.ExecuteReader();
                 List<string[]> result = new List<string[]>();
                 while (dataReader.Read())
                 {
@@ -958,11 +958,11 @@ namespace 气体监测上位机
                 // The page list is emptied before reading. Pages from an earlier query do not
                 // survive, even if this query fails.
                 histroy_data_query_data.Clear();
-                MySqlConnection conn = new MySqlConnection(connetStr);
+                using MySqlConnection conn = new MySqlConnection(connetStr);
                 conn.Open();
                 MySqlCommand cmd = (MySqlCommand)sql_cmd;
                 cmd.Connection = conn;
-                MySqlDataReader dataReader = cmd.ExecuteReader();
+                using MySqlDataReader dataReader = cmd.ExecuteReader();
                 List<object[]> current_data = new List<object[]>();
                 while (dataReader.Read())
                 {
@@ -1193,8 +1193,8 @@ namespace 气体监测上位机
                 out_put_flag = true;
                 Microsoft.Win32.SaveFileDialog sfd = new Microsoft.Win32.SaveFileDialog();
                 //设置文件类型
-                sfd.DefaultExt = "xlsx";
-                sfd.Filter = "Excel 文件|*.xlsx";
+                sfd.DefaultExt = "xls";
+                sfd.Filter = "Excel 文件|*.xls";
                 //设置默认文件名（可选）
                 sfd.FileName = "环境监测历史数据";
                 //按下确定选择的按钮

@@ -30,7 +30,7 @@ namespace 气体监测上位机
             try
             {
                 // 数据库连接
-                MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
                 mycon.Open();
                 MySqlCommand cmd = new MySqlCommand("insert into device(设备名,IP,PORT,区域,从机地址,寄存器地址,寄存器数量,项目名称) values(@device_name,@ip,@port,@region_name,@slave_address,@reg_address,@reg_number,@project_name)", mycon);
                 cmd.Parameters.AddWithValue("@device_name", device_name_textbox.Text);

@@ -35,7 +35,7 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
                 mycon.Open();
                 MySqlCommand cmd = new MySqlCommand("insert into factor(因子名称,设备名,因子单位,因子地址,长度,运算符1,运算值1,运算符2,运算值2,上限,下限,区域,项目名称) values(@factor_name,@device_name,@factor_unit,@factor_address,@factor_len,@factor_symbol1,@factor_value1,@factor_symbol2,@factor_value2,@factor_upper,@factor_floor,@region_name,@project_name)", mycon);
                 cmd.Parameters.AddWithValue("@factor_name", factor_name_textbox.Text);

@@ -22,7 +22,7 @@ namespace 气体监测上位机
                 //  声明一个变量确保迭代器的值正确
                 int temp_i = i;
                 //建立线程
-                Thread thread = new Thread(() => modbus_read_data(temp_i));
+                Thread thread = new Thread(() => modbus_read_data(temp_i)) { IsBackground = true };
                 //开启线程
                 thread.Start();
             }
@@ -75,7 +75,7 @@ namespace 气体监测上位机
                             Thread.Sleep(3000);
                             // Row fields in use: 0 name, 1 IP, 2 port, 4 slave id, 5 start
                             // register, 6 register count, 8 online state.
-                            TcpClient tcpClient = new TcpClient(MainWindow.device_online_list[index][1], int.Parse(MainWindow.device_online_list[index][2]))
+                            using TcpClient tcpClient = new TcpClient(MainWindow.device_online_list[index][1], int.Parse(MainWindow.device_online_list[index][2]))
                             {
                                 ReceiveTimeout = 5000                      //接收5秒超时
                             };
@@ -106,8 +106,8 @@ namespace 气体监测上位机
                     for (int i = 0; i < MainWindow.factor_online_list.Count; i++)
                     {
                         // Combines the factor's registers big-endian, 16 bits each, e.g. 0x0001
-                        // then 0x86A0 gives 0x186A0 = 100000. An int overflows past two registers.
-                        int register_result = 0;                    //取整
+                        // then 0x86A0 gives 0x186A0 = 100000. A long holds up to four registers.
+                        long register_result = 0;                   //取整
                         //线程地址条指定
                         if (MainWindow.factor_online_list[i][1] == MainWindow.device_online_list[index][0])
                         {
@@ -231,7 +231,7 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 MySqlCommand cmd = new MySqlCommand(sql, connection);
                 foreach (MySqlParameter parameter in parameters)

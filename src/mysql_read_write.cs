@@ -10,7 +10,7 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 MySqlCommand cmd1 = new MySqlCommand(cmd, connection);
                 cmd1.ExecuteNonQuery();
@@ -31,10 +31,10 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 MySqlCommand cmd = new MySqlCommand("select * from project", connection);
-                MySqlDataReader reader = cmd.ExecuteReader();
+                using MySqlDataReader reader = cmd.ExecuteReader();
                 // The list is cleared only after the query runs, so a failed query leaves the
                 // previous contents in place.
                 MainWindow.project_online_list.Clear();
@@ -62,10 +62,10 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 MySqlCommand cmd = new MySqlCommand("select * from region", connection);
-                MySqlDataReader reader = cmd.ExecuteReader();
+                using MySqlDataReader reader = cmd.ExecuteReader();
                 MainWindow.region_online_list.Clear();
                 while (reader.Read())
                 {
@@ -92,10 +92,10 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 MySqlCommand cmd = new MySqlCommand("select * from device", connection);
-                MySqlDataReader reader = cmd.ExecuteReader();
+                using MySqlDataReader reader = cmd.ExecuteReader();
                 // Each device row starts "离线"; the monitor sets it "在线" after its first successful
                 // read.
                 MainWindow.device_online_list.Clear();
@@ -131,10 +131,10 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 MySqlCommand cmd = new MySqlCommand("select * from factor", connection);
-                MySqlDataReader reader = cmd.ExecuteReader();
+                using MySqlDataReader reader = cmd.ExecuteReader();
                 MainWindow.factor_online_list.Clear();
                 while (reader.Read())
                 {
@@ -176,11 +176,11 @@ namespace 气体监测上位机
         {
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 // Only unhandled warnings are loaded.
                 MySqlCommand cmd = new MySqlCommand("select * from warning where result='未处理';", connection);
-                MySqlDataReader reader = cmd.ExecuteReader();
+                using MySqlDataReader reader = cmd.ExecuteReader();
                 MainWindow.warning_list.Clear();
                 while (reader.Read())
                 {
@@ -211,7 +211,7 @@ namespace 气体监测上位机
             // failed connection.
             try
             {
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
                 MySqlCommand cmd = new MySqlCommand("select * from device", connection);
                 cmd.ExecuteNonQuery();
@@ -232,9 +232,9 @@ namespace 气体监测上位机
             {
                 // SQL
                 string sql_str = "DELETE FROM history_data WHERE 时间 < @limit_time LIMIT 10000; ";
-                MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
-                MySqlCommand cmd = new MySqlCommand("", connection);
+                using MySqlCommand cmd = new MySqlCommand("", connection);
                 // The cutoff is passed as DateTime.ToString text, so the comparison relies on how
                 // 时间 is stored.
                 cmd.Parameters.AddWithValue("@limit_time", DateTime.Now.AddDays(-60).ToString());
@@ -250,12 +250,18 @@ namespace 气体监测上位机
                     }
                 }
                 // 输出结果
-                MainWindow.err_data_list.Add("数据已清理" + deletedRows + "条！时间" + DateTime.Now.ToString("HH:mm:ss"));
+                lock (MainWindow.err_data_list_lock)
+                {
+                    MainWindow.err_data_list.Add("数据已清理" + deletedRows + "条！时间" + DateTime.Now.ToString("HH:mm:ss"));
+                }
             }
             catch (Exception ex)
             {
                 log_write.LogWrite(ex);
-                MainWindow.err_data_list.Add("数据清理失败！时间" + DateTime.Now.ToString("HH:mm:ss"));
+                lock (MainWindow.err_data_list_lock)
+                {
+                    MainWindow.err_data_list.Add("数据清理失败！时间" + DateTime.Now.ToString("HH:mm:ss"));
+                }
             }
         }
     }

@@ -23,7 +23,7 @@ namespace 气体监测上位机
             try
             {
                 // 数据库连接
-                MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
                 mycon.Open();
                 MySqlCommand cmd = new MySqlCommand("insert into project(项目名称) values(@project_name)", mycon);
                 cmd.Parameters.AddWithValue("@project_name", project_name_textbox.Text);

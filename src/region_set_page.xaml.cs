@@ -30,7 +30,7 @@ namespace 气体监测上位机
             try
             {
                 // 数据库连接
-                MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
+                using MySqlConnection mycon = new MySqlConnection(MainWindow.connetStr);
                 mycon.Open();
                 MySqlCommand cmd = new MySqlCommand("insert into region(区域,项目名称) values(@region_name,@project_name)", mycon);
                 cmd.Parameters.AddWithValue("@region_name", region_name_textbox.Text);
