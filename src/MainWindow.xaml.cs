@@ -19,7 +19,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
-using static 气体监测上位机.MainWindow;
 
 namespace 气体监测上位机
 {
@@ -51,7 +50,6 @@ namespace 气体监测上位机
         bool home_pie3_max_flag = false;
         int home_pie3_display_page = 2;
         public int histroy_data_query_data_index = 0;
-        double[] temp = new double[] { };
         bool query_btn_flag = false;
         List<List<object[]>> histroy_data_query_data = new List<List<object[]>>();
         bool out_put_flag = false;
@@ -263,7 +261,7 @@ namespace 气体监测上位机
                         // row's top passes 639, the canvas grows by 30 so the scroll viewer can
                         // reach it. For example, the 22nd row sits at 21*30+10 = 640 and triggers
                         // growth.
-                        int label1_top = (count_number) * 30 + 10;
+                        int label1_top = count_number * 30 + 10;
                         if (label1_top > 639)
                             online_device_sv.Height += 30;
                         Canvas.SetTop(label1, label1_top);
@@ -282,7 +280,7 @@ namespace 气体监测上位机
                                 label2.FontSize = 16;
                                 label2.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF00DCFF");
                                 Canvas.SetLeft(label2, 30);
-                                int label2_top = (count_number) * 30 + 10;
+                                int label2_top = count_number * 30 + 10;
                                 if (label2_top > 639)
                                     online_device_sv.Height += 30;
                                 Canvas.SetTop(label2, label2_top);
@@ -315,7 +313,7 @@ namespace 气体监测上位机
                                             btn.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF68FF00");
                                         }
                                         btn.Background = null; Panuon.UI.Silver.ButtonHelper.SetButtonStyle(btn, Panuon.UI.Silver.ButtonStyle.Hollow);
-                                        int btn_top = (count_number) * 30 + 10;
+                                        int btn_top = count_number * 30 + 10;
                                         if (btn_top > 639)
                                             online_device_sv.Height += 30;
                                         Canvas.SetLeft(btn, 70);
@@ -579,8 +577,8 @@ namespace 气体监测上位机
                                 System.Windows.Controls.Image image = new System.Windows.Controls.Image();
                                 // The cell size is an integer division of the grid area. For
                                 // example, 3 rows give 435/3 = 145 and 4 columns give 780/4 = 195.
-                                canvas.Height = (435) / select_factor_number_row;
-                                canvas.Width = (780) / select_factor_number_col;
+                                canvas.Height = 435 / select_factor_number_row;
+                                canvas.Width = 780 / select_factor_number_col;
                                 BitmapImage imageSource = new BitmapImage();
                                 // The icon is looked up by factor name. When it is missing, the
                                 // generic 气体 icon is used.
@@ -671,7 +669,7 @@ namespace 气体监测上位机
                 if (home_pie3_max_flag == false)
                 {
                     home_pie3_max_flag = true;
-                    Max_home3_btn.Background = new ImageBrush() { ImageSource = (new BitmapImage(new Uri("pack://application:,,,/images/min.png"))) };
+                    Max_home3_btn.Background = new ImageBrush() { ImageSource = new BitmapImage(new Uri("pack://application:,,,/images/min.png")) };
                     home_pie1.Visibility = Visibility.Hidden;
                     home_pie3.Height = 688;
                     device_history_data_canvas.Height = 643;
@@ -684,7 +682,7 @@ namespace 气体监测上位机
                 else if (home_pie3_max_flag == true)
                 {
                     home_pie3_max_flag = false;
-                    Max_home3_btn.Background = new ImageBrush() { ImageSource = (new BitmapImage(new Uri("pack://application:,,,/images/max.png"))) };
+                    Max_home3_btn.Background = new ImageBrush() { ImageSource = new BitmapImage(new Uri("pack://application:,,,/images/max.png")) };
                     home_pie1.Visibility = Visibility.Visible;
                     home_pie3.Height = 180;
                     device_history_data_canvas.Height = 135;
@@ -817,8 +815,8 @@ namespace 气体监测上位机
                     LineSmoothness = 0, // 设置线条为直线
                     PointGeometry = null, // 设置点的形状为null表示没有点
                 };
-                Labels_data = new List<string> { };
-                LineSeries_temp.Values = new ChartValues<double>(temp); // 初始值为空
+                Labels_data = new List<string>();
+                LineSeries_temp.Values = new ChartValues<double>(); // 初始值为空
                 SeriesCollection_data = new SeriesCollection(); // 初始值为空
                 SeriesCollection_data.Add(LineSeries_temp);
                 this.DataContext = this;
@@ -1202,7 +1200,7 @@ namespace 气体监测上位机
                 if (dr2 == true)
                 {
                     //获得文件路径
-                    string localFilePath = sfd.FileName.ToString();
+                    string localFilePath = sfd.FileName;
                     Thread query_thread = new Thread(write_excel);
                     query_thread.Start(localFilePath);
                 }

@@ -22,9 +22,8 @@ namespace 气体监测上位机
                 {
                     Directory.CreateDirectory("Log");
                 }
-                DateTime dt1 = DateTime.Now;
                 // One file a day, named yyyyMMdd.
-                string path = "Log\\" + dt1.ToString("yyyyMMdd") + ".log";
+                string path = "Log\\" + DateTime.Now.ToString("yyyyMMdd") + ".log";
                 string txt = "\r\n----------------------" + DateTime.Now.ToString() + " --------------------------\r\n" + ex.Message + "\r\n" + ex.InnerException?.ToString() + "\r\n" + ex.StackTrace + "\r\n----------------------footer--------------------------\r\n";
                 try
                 {

@@ -100,8 +100,6 @@ namespace 气体监测上位机
                             MainWindow.device_online_list[index][8] = "离线";
                         }
                     }
-                    //获取读取数据时间
-                    string time_string = DateTime.Now.ToString();
                     //遍历监测因子
                     for (int i = 0; i < MainWindow.factor_online_list.Count; i++)
                     {
@@ -126,9 +124,8 @@ namespace 气体监测上位机
 
                             for (int j = 0; j < register_length; j++)
                             {
-                                int x = holding_register[register_offset + j];
                                 register_result = register_result << 16;
-                                register_result += x;
+                                register_result += holding_register[register_offset + j];
                             }
 
                             //数据处理
@@ -202,8 +199,8 @@ namespace 气体监测上位机
                     // that has any.
                     if (judge % 3 == 0)
                     {
-                        // 33 exceeds the length of the fixed insert prefix, so this skips the
-                        // write when no factor belongs to this device.
+                        // The statement stays empty when no factor belongs to this device, and a
+                        // full one is longer than 33 characters, so this skips the empty write.
                         if (mysql_write_str_end.Length > 33)
                         {
                             write_mysql_command(mysql_write_str_end, history_parameters);

@@ -230,18 +230,16 @@ namespace 气体监测上位机
             // fewer; e.g. 25000 old rows take three passes of 10000, 10000 and 5000.
             try
             {
-                // SQL
                 string sql_str = "DELETE FROM history_data WHERE 时间 < @limit_time LIMIT 10000; ";
                 using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
-                using MySqlCommand cmd = new MySqlCommand("", connection);
+                using MySqlCommand cmd = new MySqlCommand(sql_str, connection);
                 // The cutoff is passed as DateTime.ToString text, so the comparison relies on how
                 // 时间 is stored.
                 cmd.Parameters.AddWithValue("@limit_time", DateTime.Now.AddDays(-60).ToString());
                 int deletedRows = 0;
                 while (true)
                 {
-                    cmd.CommandText = sql_str;
                     int affectedRows = cmd.ExecuteNonQuery();
                     deletedRows += affectedRows;
                     if (affectedRows < 10000)

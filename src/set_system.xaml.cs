@@ -59,11 +59,10 @@ namespace 气体监测上位机
                     return;
                 }
                 var withoutPath = starupPath.Substring(starupPath.LastIndexOf(@"\") + 1);
-                var value = starupPath;
                 var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
                 if (key == null)
                     key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
-                key.SetValue(withoutPath, value);
+                key.SetValue(withoutPath, starupPath);
             }
             else
             {

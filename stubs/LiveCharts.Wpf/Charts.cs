@@ -15,9 +15,6 @@ namespace LiveCharts
 
     public class ChartValues<T> : ObservableCollection<T>
     {
-        public ChartValues(IEnumerable<T> values) : base(values)
-        {
-        }
     }
 }
 
