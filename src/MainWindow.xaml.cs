@@ -250,22 +250,22 @@ namespace 气体监测上位机
                     int count_number = 0;
                     for (int i = 0; i < project_online_list.Count; i++)
                     {
-                        System.Windows.Controls.Label label1 = new System.Windows.Controls.Label();
-                        label1.Content = project_online_list[i][0];
-                        label1.Width = 150;
-                        label1.Height = 30;
-                        label1.FontSize = 16;
-                        label1.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF00DCFF");
-                        Canvas.SetLeft(label1, 10);
+                        System.Windows.Controls.Label project_label = new System.Windows.Controls.Label();
+                        project_label.Content = project_online_list[i][0];
+                        project_label.Width = 150;
+                        project_label.Height = 30;
+                        project_label.FontSize = 16;
+                        project_label.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF00DCFF");
+                        Canvas.SetLeft(project_label, 10);
                         // Each row is 30 pixels tall, starting 10 pixels from the top. Once a
                         // row's top passes 639, the canvas grows by 30 so the scroll viewer can
                         // reach it. For example, the 22nd row sits at 21*30+10 = 640 and triggers
                         // growth.
-                        int label1_top = count_number * 30 + 10;
-                        if (label1_top > 639)
+                        int project_label_top = count_number * 30 + 10;
+                        if (project_label_top > 639)
                             online_device_sv.Height += 30;
-                        Canvas.SetTop(label1, label1_top);
-                        online_device_sv.Children.Add(label1);
+                        Canvas.SetTop(project_label, project_label_top);
+                        online_device_sv.Children.Add(project_label);
                         count_number++;
                         for (int j = 0; j < region_online_list.Count; j++)
                         {
@@ -273,18 +273,18 @@ namespace 气体监测上位机
                             // holding the project name and column 1 the region name.
                             if (region_online_list[j][0] == project_online_list[i][0])
                             {
-                                System.Windows.Controls.Label label2 = new System.Windows.Controls.Label();
-                                label2.Content = region_online_list[j][1];
-                                label2.Width = 150;
-                                label2.Height = 30;
-                                label2.FontSize = 16;
-                                label2.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF00DCFF");
-                                Canvas.SetLeft(label2, 30);
-                                int label2_top = count_number * 30 + 10;
-                                if (label2_top > 639)
+                                System.Windows.Controls.Label region_label = new System.Windows.Controls.Label();
+                                region_label.Content = region_online_list[j][1];
+                                region_label.Width = 150;
+                                region_label.Height = 30;
+                                region_label.FontSize = 16;
+                                region_label.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF00DCFF");
+                                Canvas.SetLeft(region_label, 30);
+                                int region_label_top = count_number * 30 + 10;
+                                if (region_label_top > 639)
                                     online_device_sv.Height += 30;
-                                Canvas.SetTop(label2, label2_top);
-                                online_device_sv.Children.Add(label2);
+                                Canvas.SetTop(region_label, region_label_top);
+                                online_device_sv.Children.Add(region_label);
                                 count_number++;
                                 for (int k = 0; k < device_online_list.Count; k++)
                                 {
@@ -809,16 +809,16 @@ namespace 气体监测上位机
         {
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
-                LineSeries LineSeries_temp = new LineSeries()
+                LineSeries history_line_series = new LineSeries()
                 {
                     Title = "",
                     LineSmoothness = 0, // 设置线条为直线
                     PointGeometry = null, // 设置点的形状为null表示没有点
                 };
                 Labels_data = new List<string>();
-                LineSeries_temp.Values = new ChartValues<double>(); // 初始值为空
+                history_line_series.Values = new ChartValues<double>(); // 初始值为空
                 SeriesCollection_data = new SeriesCollection(); // 初始值为空
-                SeriesCollection_data.Add(LineSeries_temp);
+                SeriesCollection_data.Add(history_line_series);
                 this.DataContext = this;
             }));
         }
@@ -1196,8 +1196,8 @@ namespace 气体监测上位机
                 //设置默认文件名（可选）
                 sfd.FileName = "环境监测历史数据";
                 //按下确定选择的按钮
-                bool? dr2 = sfd.ShowDialog();
-                if (dr2 == true)
+                bool? dialog_result = sfd.ShowDialog();
+                if (dialog_result == true)
                 {
                     //获得文件路径
                     string localFilePath = sfd.FileName;

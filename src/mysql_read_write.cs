@@ -6,14 +6,14 @@ namespace 气体监测上位机
     internal class mysql_read_write
     {
         //mysql写入
-        public void write_mysql(string cmd)
+        public void write_mysql(string sql)
         {
             try
             {
                 using MySqlConnection connection = new MySqlConnection(MainWindow.connetStr);
                 connection.Open();
-                MySqlCommand cmd1 = new MySqlCommand(cmd, connection);
-                cmd1.ExecuteNonQuery();
+                MySqlCommand cmd = new MySqlCommand(sql, connection);
+                cmd.ExecuteNonQuery();
                 connection.Close();
             }
             catch (Exception ex)
