@@ -380,12 +380,12 @@ namespace 气体监测上位机
                     {
                         select_factor_number_row = 3;
                         select_factor_number_col = 3;
-                        for (int i = 0; i < 3; i++)
+                        for (int i = 0; i < select_factor_number_row; i++)
                         {
                             RowDefinition rd = new RowDefinition();
                             home_pie1_value_grid.RowDefinitions.Add(rd);
                         }
-                        for (int i = 0; i < 3; i++)
+                        for (int i = 0; i < select_factor_number_col; i++)
                         {
                             ColumnDefinition cd = new ColumnDefinition();
                             home_pie1_value_grid.ColumnDefinitions.Add(cd);
@@ -395,12 +395,12 @@ namespace 气体监测上位机
                     {
                         select_factor_number_row = 3;
                         select_factor_number_col = 4;
-                        for (int i = 0; i < 3; i++)
+                        for (int i = 0; i < select_factor_number_row; i++)
                         {
                             RowDefinition rd = new RowDefinition();
                             home_pie1_value_grid.RowDefinitions.Add(rd);
                         }
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < select_factor_number_col; i++)
                         {
                             ColumnDefinition cd = new ColumnDefinition();
                             home_pie1_value_grid.ColumnDefinitions.Add(cd);
@@ -410,12 +410,12 @@ namespace 气体监测上位机
                     {
                         select_factor_number_row = 4;
                         select_factor_number_col = 4;
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < select_factor_number_row; i++)
                         {
                             RowDefinition rd = new RowDefinition();
                             home_pie1_value_grid.RowDefinitions.Add(rd);
                         }
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < select_factor_number_col; i++)
                         {
                             ColumnDefinition cd = new ColumnDefinition();
                             home_pie1_value_grid.ColumnDefinitions.Add(cd);
@@ -425,12 +425,12 @@ namespace 气体监测上位机
                     {
                         select_factor_number_row = 4;
                         select_factor_number_col = 5;
-                        for (int i = 0; i < 4; i++)
+                        for (int i = 0; i < select_factor_number_row; i++)
                         {
                             RowDefinition rd = new RowDefinition();
                             home_pie1_value_grid.RowDefinitions.Add(rd);
                         }
-                        for (int i = 0; i < 5; i++)
+                        for (int i = 0; i < select_factor_number_col; i++)
                         {
                             ColumnDefinition cd = new ColumnDefinition();
                             home_pie1_value_grid.ColumnDefinitions.Add(cd);
