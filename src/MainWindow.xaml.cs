@@ -103,8 +103,8 @@ namespace 气体监测上位机
             {
                 mysql_read_write mysql_init = new mysql_read_write();
                 // Startup stops here when the database check fails, before any thread is started.
-                bool read_error = mysql_init.examine_database();
-                if (read_error == false)
+                bool database_readable = mysql_init.examine_database();
+                if (database_readable == false)
                 {
                     System.Windows.MessageBox.Show("数据库不存在！请检查数据库是否打开！");
                     Environment.Exit(0);
@@ -1201,8 +1201,8 @@ namespace 气体监测上位机
                 {
                     //获得文件路径
                     string localFilePath = sfd.FileName;
-                    Thread query_thread = new Thread(write_excel);
-                    query_thread.Start(localFilePath);
+                    Thread export_thread = new Thread(write_excel);
+                    export_thread.Start(localFilePath);
                 }
                 else
                 {
